@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Xunit;
+
+namespace WPF_FLASH.Tests
+{
+	/// <summary>
+	/// The tests take the Flash Player's part: they create the LocalConnection shared memory and read
+	/// what LC_send wrote into it.
+	/// </summary>
+	public class LC_sendTests
+	{
+		private const string MEMORY = "/dev/shm/MacromediaFMOmega";
+
+		public LC_sendTests()
+		{
+			write(0, new byte[65536]);
+		}
+
+		[Fact]
+		public void sendMessageLCWritesPointRecordsAndKeepsThemWhileTheReceiverIsBusy()
+		{
+			LC_send lc = new LC_send("test");
+			Assert.True(lc.sendMessageLC("0", "1", "2", "1", "3", "4"));
+			Assert.Equal(header("extPointMove").Concat(new[] { "0", "1", "2", "1", "3", "4" }), readMessage());
+
+			byte[] before = File.ReadAllBytes(MEMORY);
+			Assert.False(lc.sendMessageLC("0", "5", "6"));
+			Assert.Equal(before, File.ReadAllBytes(MEMORY));
+
+			write(0, new byte[65536]);
+			Assert.True(lc.sendMessageLC("0", "7", "8"));
+			Assert.Equal(header("extPointMove").Concat(new[] { "0", "5", "6", "0", "7", "8" }), readMessage());
+		}
+
+		[Fact]
+		public void sendWheelLCWritesTheIdAndTheDelta()
+		{
+			LC_send lc = new LC_send("test");
+			lc.sendWheelLC("0", "-120");
+			Assert.Equal(header("extPointWheel").Concat(new[] { "0", "-120" }), readMessage());
+		}
+
+		private static string[] header(string function)
+		{
+			return new[] { "localhost:test", "localhost", function };
+		}
+
+		/// <summary>
+		/// Reads the AMF strings from offset 16 (marker 2, a big-endian length, the bytes) and checks
+		/// the message's length at offset 12.
+		/// </summary>
+		private static List<string> readMessage()
+		{
+			byte[] memory = File.ReadAllBytes(MEMORY);
+			List<string> strings = new List<string>();
+			int pos = 16;
+			while(memory[pos] == 2)
+			{
+				int length = memory[pos + 1] << 8 | memory[pos + 2];
+				strings.Add(Encoding.ASCII.GetString(memory, pos + 3, length));
+				pos += 3 + length;
+			}
+			Assert.Equal(pos - 16, BitConverter.ToInt32(memory, 12));
+			return strings;
+		}
+
+		/// <summary>
+		/// The receiver's writes: a nonzero length marks it busy, and zeros take the message.
+		/// </summary>
+		private static void write(int offset, byte[] bytes)
+		{
+			using(FileStream file = new FileStream(MEMORY, FileMode.OpenOrCreate))
+			{
+				file.Seek(offset, SeekOrigin.Begin);
+				file.Write(bytes, 0, bytes.Length);
+			}
+		}
+	}
+}
