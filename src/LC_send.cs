@@ -97,7 +97,7 @@ namespace WPF_FLASH
 		}		
 
 		/// <summary>
-		/// A nonzero length byte at offset 12 means the receiver has not consumed the previous
+		/// A nonzero length at offset 12 (a 32-bit integer) means the receiver has not consumed the previous
 		/// message yet, so nothing is written.
 		/// </summary>
 		private unsafe bool setStringMessageToMutex()
@@ -105,7 +105,7 @@ namespace WPF_FLASH
 			lock(this)
 			{
 				long* timePos = (long *)(buffer+8);
-				byte* lengthPos = (byte *)(buffer+12);
+				int* lengthPos = (int *)(buffer+12);
 				
 				if(*lengthPos != 0)
 					return false;
@@ -118,9 +118,8 @@ namespace WPF_FLASH
 				bool isComplete = true;
 				while(myAL.Count > 0)
 				{					
-					number++;
-					// The limit is checked only before each third string, keeping point records of
-					// three strings together.
+					// The limit is checked only once a whole record of three strings is written, so a
+					// message ends between records.
 					if(number == 3)
 					{						
 						if(currPos > 40976)
@@ -140,9 +139,10 @@ namespace WPF_FLASH
 					// the next call.
 					currPos = writeAMFString(buffer,(string)this.myAL[0],currPos);
 					this.myAL.Remove(this.myAL[0]);
+					number++;
 				}
 				*timePos = GetTickCount();
-				*lengthPos = (byte)(currPos - 16);
+				*lengthPos = currPos - 16;
 
 				return isComplete;
 			}			
@@ -197,7 +197,7 @@ namespace WPF_FLASH
 			lock(this)
 			{
 				long* timePos = (long *)(buffer+8);
-				byte* lengthPos = (byte *)(buffer+12);
+				int* lengthPos = (int *)(buffer+12);
 				
 				if(*lengthPos != 0)
 					return false;
@@ -215,7 +215,6 @@ namespace WPF_FLASH
 				bool isComplete = true;
 				while(myALWheel.Count > 0)
 				{					
-					number++;
 					if(number == 2)
 					{						
 						if(currPos > 40976)
@@ -233,9 +232,10 @@ namespace WPF_FLASH
 					}
 					currPos = writeAMFString(buffer,(string)this.myALWheel[0],currPos);
 					this.myALWheel.Remove(this.myALWheel[0]);
+					number++;
 				}
 				*timePos = GetTickCount();
-				*lengthPos = (byte)(currPos - 16);
+				*lengthPos = currPos - 16;
 
 				return isComplete;
 			}			

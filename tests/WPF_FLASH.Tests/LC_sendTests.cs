@@ -44,6 +44,46 @@ namespace WPF_FLASH.Tests
 			Assert.Equal(header("extPointWheel").Concat(new[] { "0", "-120" }), readMessage());
 		}
 
+		[Fact]
+		public void aBacklogGoesOutInWholeRecordsWithTheirLength()
+		{
+			LC_send lc = new LC_send("test");
+			sendBacklog("extPointMove", i => new[] { "id" + i, i.ToString(), (i * 7).ToString() }, r => lc.sendMessageLC(r));
+			sendBacklog("extPointWheel", i => new[] { "id" + i, (-i).ToString() }, r => { lc.sendWheelLC(r[0], r[1]); return null; });
+		}
+
+		/// <summary>
+		/// Queues 5000 records while the receiver is busy, then takes each message until all have
+		/// arrived; each send also queues one more record.
+		/// </summary>
+		private void sendBacklog(string function, Func<int, string[]> record, Func<string[], bool?> send)
+		{
+			List<string> sent = new List<string>();
+			List<string> received = new List<string>();
+			write(12, new byte[] { 1 });
+			int i;
+			for(i = 0; i < 5000; i++)
+			{
+				sent.AddRange(record(i));
+				send(record(i));
+			}
+			int messages = 0;
+			while(received.Count < sent.Count && messages < 10)
+			{
+				write(0, new byte[65536]);
+				sent.AddRange(record(i));
+				bool? complete = send(record(i++));
+				List<string> message = readMessage();
+				Assert.Equal(header(function), message.Take(3));
+				Assert.Equal(0, (message.Count - 3) % record(0).Length);
+				received.AddRange(message.Skip(3));
+				Assert.Equal(complete ?? (received.Count == sent.Count), received.Count == sent.Count);
+				messages++;
+			}
+			Assert.True(messages > 1);
+			Assert.Equal(sent, received);
+		}
+
 		private static string[] header(string function)
 		{
 			return new[] { "localhost:test", "localhost", function };
