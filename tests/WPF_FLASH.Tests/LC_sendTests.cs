@@ -64,18 +64,20 @@ namespace WPF_FLASH.Tests
 			int i;
 			for(i = 0; i < 5000; i++)
 			{
-				sent.AddRange(record(i));
-				send(record(i));
+				string[] queued = record(i);
+				sent.AddRange(queued);
+				send(queued);
 			}
 			int messages = 0;
 			while(received.Count < sent.Count && messages < 10)
 			{
 				write(0, new byte[65536]);
-				sent.AddRange(record(i));
-				bool? complete = send(record(i++));
+				string[] next = record(i++);
+				sent.AddRange(next);
+				bool? complete = send(next);
 				List<string> message = readMessage();
 				Assert.Equal(header(function), message.Take(3));
-				Assert.Equal(0, (message.Count - 3) % record(0).Length);
+				Assert.Equal(0, (message.Count - 3) % next.Length);
 				received.AddRange(message.Skip(3));
 				Assert.Equal(complete ?? (received.Count == sent.Count), received.Count == sent.Count);
 				messages++;
