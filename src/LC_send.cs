@@ -51,7 +51,8 @@ namespace WPF_FLASH
 		{
 			// Every process using the channel must open the same named mutex; waiting up to 5000
 			// ms avoids blocking forever on a stuck holder.
-			this.mut = new Mutex(false,"MacromediaMutexOmega");
+			if(this.mut == null)
+				this.mut = new Mutex(false,"MacromediaMutexOmega");
 			if(mut.WaitOne(5000, false))
 			{				
 				try
@@ -98,7 +99,7 @@ namespace WPF_FLASH
 
 		/// <summary>
 		/// A nonzero length at offset 12 (a 32-bit integer) means the receiver has not consumed the previous
-		/// message yet, so nothing is written.
+		/// message yet, so nothing is written; nor is anything while no receiver has created the mapping.
 		/// </summary>
 		private unsafe bool setStringMessageToMutex()
 		{			
@@ -107,7 +108,7 @@ namespace WPF_FLASH
 				long* timePos = (long *)(buffer+8);
 				int* lengthPos = (int *)(buffer+12);
 				
-				if(*lengthPos != 0)
+				if(buffer == null || *lengthPos != 0)
 					return false;
 			
 				// The header starts at offset 16; offsets 8 and 12 hold the timestamp and length.
@@ -154,6 +155,9 @@ namespace WPF_FLASH
 			{
 				this.myAL.Add(arrStr[i]);
 			}
+			// The receiver may create the mapping after this sender, so it is opened until it is there.
+			if(this.baseMapAddress == IntPtr.Zero)
+				createMutex();
 			if(mut.WaitOne(5000, false))
 			{
 				if(this.setStringMessageToMutex() == false)
@@ -178,6 +182,8 @@ namespace WPF_FLASH
 		{
 			this.myALWheel.Add(id);
 			this.myALWheel.Add(delta);
+			if(this.baseMapAddress == IntPtr.Zero)
+				createMutex();
 			if(mut.WaitOne(5000, false))
 			{
 				if(this.setStringWheelToMutex() == false)
@@ -199,7 +205,7 @@ namespace WPF_FLASH
 				long* timePos = (long *)(buffer+8);
 				int* lengthPos = (int *)(buffer+12);
 				
-				if(*lengthPos != 0)
+				if(buffer == null || *lengthPos != 0)
 					return false;
 				
 				/////// this is the connection name

@@ -21,10 +21,13 @@ namespace WPF_FLASH.Tests
 		}
 
 		[Fact]
-		public void sendMessageLCWritesPointRecordsAndKeepsThemWhileTheReceiverIsBusy()
+		public void sendMessageLCWritesPointRecordsAndKeepsThemWhileTheReceiverIsAbsentOrBusy()
 		{
+			File.Delete(MEMORY);
 			LC_send lc = new LC_send("test");
-			Assert.True(lc.sendMessageLC("0", "1", "2", "1", "3", "4"));
+			Assert.False(lc.sendMessageLC("0", "1", "2"));
+			write(0, new byte[65536]);
+			Assert.True(lc.sendMessageLC("1", "3", "4"));
 			Assert.Equal(header("extPointMove").Concat(new[] { "0", "1", "2", "1", "3", "4" }), readMessage());
 
 			byte[] before = File.ReadAllBytes(MEMORY);
@@ -39,9 +42,12 @@ namespace WPF_FLASH.Tests
 		[Fact]
 		public void sendWheelLCWritesTheIdAndTheDelta()
 		{
+			File.Delete(MEMORY);
 			LC_send lc = new LC_send("test");
+			lc.sendWheelLC("0", "120");
+			write(0, new byte[65536]);
 			lc.sendWheelLC("0", "-120");
-			Assert.Equal(header("extPointWheel").Concat(new[] { "0", "-120" }), readMessage());
+			Assert.Equal(header("extPointWheel").Concat(new[] { "0", "120", "0", "-120" }), readMessage());
 		}
 
 		[Fact]
