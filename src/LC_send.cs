@@ -35,8 +35,8 @@ namespace WPF_FLASH
 		private Mutex mut;
 		private IntPtr baseMapAddress;
 		private unsafe byte* buffer;
-		private ArrayList myAL = new ArrayList();
-		private ArrayList myALWheel = new ArrayList();
+		private ArrayList messageQueue = new ArrayList();
+		private ArrayList wheelQueue = new ArrayList();
 		private long myTime;
 
 		public LC_send(string con)
@@ -117,7 +117,7 @@ namespace WPF_FLASH
 				currPos = writeAMFString(buffer,"extPointMove",currPos);					
 				int number = 0;
 				bool isComplete = true;
-				while(myAL.Count > 0)
+				while(messageQueue.Count > 0)
 				{					
 					// The limit is checked only once a whole record of three strings is written, so a
 					// message ends between records.
@@ -138,8 +138,8 @@ namespace WPF_FLASH
 					}
 					// Strings are removed as written, so a partial send leaves the rest queued for
 					// the next call.
-					currPos = writeAMFString(buffer,(string)this.myAL[0],currPos);
-					this.myAL.Remove(this.myAL[0]);
+					currPos = writeAMFString(buffer,(string)this.messageQueue[0],currPos);
+					this.messageQueue.Remove(this.messageQueue[0]);
 					number++;
 				}
 				*timePos = GetTickCount();
@@ -153,7 +153,7 @@ namespace WPF_FLASH
 		{
 			for(int i=0;i<arrStr.Length;i++)
 			{
-				this.myAL.Add(arrStr[i]);
+				this.messageQueue.Add(arrStr[i]);
 			}
 			// The receiver may create the mapping after this sender, so it is opened until it is there.
 			if(this.baseMapAddress == IntPtr.Zero)
@@ -167,7 +167,7 @@ namespace WPF_FLASH
 				}
 				else
 				{
-					this.myAL.Clear();
+					this.messageQueue.Clear();
 					mut.ReleaseMutex();
 					return true;
 				}
@@ -180,8 +180,8 @@ namespace WPF_FLASH
 		/// </summary>
 		public void sendWheelLC(string id,string delta)
 		{
-			this.myALWheel.Add(id);
-			this.myALWheel.Add(delta);
+			this.wheelQueue.Add(id);
+			this.wheelQueue.Add(delta);
 			if(this.baseMapAddress == IntPtr.Zero)
 				createMutex();
 			if(mut.WaitOne(5000, false))
@@ -192,7 +192,7 @@ namespace WPF_FLASH
 				}
 				else
 				{
-					this.myALWheel.Clear();
+					this.wheelQueue.Clear();
 					mut.ReleaseMutex();
 				}
 			}
@@ -219,7 +219,7 @@ namespace WPF_FLASH
 				
 				int number = 0;
 				bool isComplete = true;
-				while(myALWheel.Count > 0)
+				while(wheelQueue.Count > 0)
 				{					
 					if(number == 2)
 					{						
@@ -236,8 +236,8 @@ namespace WPF_FLASH
 						}						
 						number = 0;
 					}
-					currPos = writeAMFString(buffer,(string)this.myALWheel[0],currPos);
-					this.myALWheel.Remove(this.myALWheel[0]);
+					currPos = writeAMFString(buffer,(string)this.wheelQueue[0],currPos);
+					this.wheelQueue.Remove(this.wheelQueue[0]);
 					number++;
 				}
 				*timePos = GetTickCount();
